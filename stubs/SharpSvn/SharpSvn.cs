@@ -42,7 +42,7 @@ namespace SharpSvn
             long revision;
             data = null;
 
-            if (type != SvnHookType.PostCommit || args == null || args.Length < 2 || args.Length > 3
+            if (args.Length < 2 || args.Length > 3
                 || !long.TryParse(args[1], NumberStyles.None, CultureInfo.InvariantCulture, out revision))
             {
                 return false;
@@ -60,7 +60,7 @@ namespace SharpSvn
         public string Path { get; set; }
     }
 
-    public class SvnChangeInfoEventArgs : EventArgs
+    public class SvnChangeInfoEventArgs
     {
         public string Author { get; set; }
         public DateTime Time { get; set; }
