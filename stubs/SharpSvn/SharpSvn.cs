@@ -30,8 +30,12 @@ namespace SharpSvn
 
     public class SvnHookArguments
     {
-        public string RepositoryPath { get; private set; }
         public SvnLookOrigin LookOrigin { get; private set; }
+
+        public string RepositoryPath
+        {
+            get { return LookOrigin.RepositoryPath; }
+        }
 
         /// <summary>
         /// Subversion passes a post-commit hook REPOS-PATH and REV, and TXN-NAME since 1.8;
@@ -49,7 +53,6 @@ namespace SharpSvn
             }
 
             data = new SvnHookArguments();
-            data.RepositoryPath = args[0];
             data.LookOrigin = new SvnLookOrigin(args[0], revision);
             return true;
         }
