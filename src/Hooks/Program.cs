@@ -179,7 +179,16 @@ namespace Melnotro.Svn.Hooks
 
             // The whole commit goes as a single event on the "svn" channel; 10 is passed through
             // as DelayTime.
-            client.PostEventsInternal(edsChannelName, testStr, 10);
+            try
+            {
+                client.PostEventsInternal(edsChannelName, testStr, 10);
+                client.Close();
+            }
+            catch
+            {
+                client.Abort();
+                throw;
+            }
         }
 
         /// <summary>
