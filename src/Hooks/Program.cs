@@ -166,22 +166,22 @@ namespace Melnotro.Svn.Hooks
 
         private static void SaveToEds(string text)
         {
-            EndpointAddress enpoint = new EndpointAddress(edsUrl);
-            BasicHttpBinding bind = new BasicHttpBinding();
+            EndpointAddress endpoint = new EndpointAddress(edsUrl);
+            BasicHttpBinding binding = new BasicHttpBinding();
             // 1073741824 bytes is 2^30, i.e. 1 GiB, as the largest reply accepted.
-            bind.MaxReceivedMessageSize = 1073741824;
+            binding.MaxReceivedMessageSize = 1073741824;
 
-            EDSPortClient client = new EDSPortClient(bind, enpoint);
+            EDSPortClient client = new EDSPortClient(binding, endpoint);
 
-            StringList testStr = new StringList();
+            StringList events = new StringList();
 
-            testStr.Add(text);
+            events.Add(text);
 
             // The whole commit goes as a single event on the "svn" channel; 10 is passed through
             // as DelayTime.
             try
             {
-                client.PostEventsInternal(edsChannelName, testStr, 10);
+                client.PostEventsInternal(edsChannelName, events, 10);
                 client.Close();
             }
             catch
