@@ -98,13 +98,11 @@ namespace Melnotro.Svn.Hooks
 
                 string repName = Path.GetFileName(ha.RepositoryPath);
 
-                string author = e.Author;
                 // Time is formatted with the current culture, so the Date text in the XML depends
                 // on the machine's regional settings.
                 string changeDate = e.Time.ToString();
-                string comment = e.LogMessage;
 
-                XmlDocument result = GetResultXml(repName, author, changeDate, comment,
+                XmlDocument result = GetResultXml(repName, e.Author, changeDate, e.LogMessage,
                     e.ChangedPaths.Select(m => m.Path).ToList()
                 );
 
